@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+
+namespace RALNEDEX.Silverlight.Controls.GDL
+{
+    /// <summary>
+    /// Applied at most once per class; that single attribute carries every command name the class
+    /// answers to.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public class GDLCommandAttribute:Attribute
+    {
+        /// <summary>
+        /// The names are copied into a new list, so later changes to the caller's array do not
+        /// affect the attribute.
+        /// </summary>
+        public GDLCommandAttribute(params string[] commands)
+        {
+            this.Commands = new List<string>(commands.Length);
+            this.Commands.AddRange(commands);
+        }
+
+        List<string> c;
+        public List<string> Commands
+        {
+            get { return c; }
+            private set{c=value;}
+        }
+
+        public bool MatchCommand(string cmd)
+        {
+            return this.Commands.Contains(cmd, new StringEqualityComparer());
+        }
+
+        public class StringEqualityComparer : System.Collections.Generic.IEqualityComparer<string>
+        {
+            public bool Equals(string x, string y)
+            {
+                // Names match by ordinal comparison that ignores case, so "Line" and "LINE" count
+                // as the same command.
+                return x.Equals(y, StringComparison.OrdinalIgnoreCase);
+            }
+            public int GetHashCode(string obj)
+            {
+                if (obj == null) return 0;
+                return obj.GetHashCode();
+            }
+        }
+    }
+    
+}
