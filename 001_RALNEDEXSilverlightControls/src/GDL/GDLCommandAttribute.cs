@@ -5,10 +5,10 @@ using System.Collections.Generic;
 namespace RALNEDEX.Silverlight.Controls.GDL
 {
     /// <summary>
-    /// Applied at most once per class; that single attribute carries every command name the class
+    /// Applied at most once per method; that single attribute carries every command name the method
     /// answers to.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public class GDLCommandAttribute:Attribute
     {
         /// <summary>
