@@ -190,7 +190,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             seg.Size = new Size(radiusX, radiusY);
             seg.SweepDirection = sweepDirection == 1 ? SweepDirection.Counterclockwise : SweepDirection.Clockwise;
             CurrentFigure.Segments.Add(seg);
-            Translate(x, y);
+            Translate(x - _CurrentPoint.X, y - _CurrentPoint.Y);
             _CurrentPoint = dest;
         }
 
@@ -220,7 +220,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             seg.Point2 = control2;
             seg.Point3 = dest;
             CurrentFigure.Segments.Add(seg);
-            Translate(x, y);
+            Translate(x - _CurrentPoint.X, y - _CurrentPoint.Y);
             _CurrentPoint = dest;
         }
 
@@ -246,7 +246,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             seg.Point1 = control;
             seg.Point2 = dest;
             CurrentFigure.Segments.Add(seg);
-            Translate(x, y);
+            Translate(x - _CurrentPoint.X, y - _CurrentPoint.Y);
             _CurrentPoint = dest;
         }
 
