@@ -131,13 +131,10 @@ namespace System.Windows
 
     public class DependencyPropertyChangedEventArgs : EventArgs
     {
-        internal DependencyPropertyChangedEventArgs(object oldValue, object newValue)
+        internal DependencyPropertyChangedEventArgs(object newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
-
-        public object OldValue { get; }
 
         public object NewValue { get; }
     }
@@ -176,7 +173,7 @@ namespace System.Windows
             object old = GetValue(dp);
             values[dp] = value;
             if (Equals(old, value)) return;
-            dp.Metadata.Callback?.Invoke(this, new DependencyPropertyChangedEventArgs(old, value));
+            dp.Metadata.Callback?.Invoke(this, new DependencyPropertyChangedEventArgs(value));
             Notify(dp.Name);
         }
     }
