@@ -20,7 +20,7 @@ namespace System.Windows.Controls
         protected override void InsertItem(int index, UIElement item)
         {
             base.InsertItem(index, item);
-            if (item is FrameworkElement element) element.Parent = owner;
+            owner.Adopt(item);
         }
 
         protected override void RemoveItem(int index)
@@ -67,7 +67,7 @@ namespace System.Windows.Controls
             set
             {
                 content = value;
-                if (value is FrameworkElement element) element.Parent = this;
+                Adopt(value);
             }
         }
     }
@@ -102,7 +102,7 @@ namespace System.Windows.Controls
             set
             {
                 child = value;
-                if (value is FrameworkElement element) element.Parent = this;
+                Adopt(value);
             }
         }
     }

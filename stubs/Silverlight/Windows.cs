@@ -237,6 +237,11 @@ namespace System.Windows
             return null;
         }
 
+        internal void Adopt(object child)
+        {
+            if (child is FrameworkElement element) element.Parent = this;
+        }
+
         private void OnSizeChanged()
         {
             if (sizeChangePending) return;
