@@ -123,7 +123,7 @@ namespace System.Windows.Markup
                 set = value => property.SetValue(target, value);
             }
             if (text.StartsWith("{Binding"))
-                bindings.Add(new Binding(text, (DependencyObject)target, member, set, FindResource));
+                bindings.Add(new Binding(text, (DependencyObject)target, member, set, markup => Value(markup, typeof(object))));
             else
                 set(Value(text, type));
         }
@@ -181,7 +181,7 @@ namespace System.Windows.Data
         private object source;
         private bool updating;
 
-        public Binding(string text, DependencyObject target, string targetProperty, Action<object> setTarget, Func<string, object> findResource)
+        public Binding(string text, DependencyObject target, string targetProperty, Action<object> setTarget, Func<string, object> resolve)
         {
             this.target = target;
             this.targetProperty = targetProperty;
@@ -192,7 +192,7 @@ namespace System.Windows.Data
                 if (pair.Length == 1 || pair[0] == "Path") path = pair[pair.Length - 1];
                 else if (pair[0] == "ElementName") elementName = pair[1];
                 else if (pair[0] == "Mode") twoWay = pair[1] == "TwoWay";
-                else if (pair[0] == "Converter") converter = (IValueConverter)findResource(pair[1].Substring(16).TrimEnd('}').Trim());
+                else if (pair[0] == "Converter") converter = (IValueConverter)resolve(pair[1]);
             }
         }
 
