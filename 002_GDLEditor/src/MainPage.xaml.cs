@@ -60,9 +60,9 @@ namespace GDLEditor
                 // The dialog gets the shape's size so the editor draws at the same dimensions.
                 CwGDLEditor wnd = new CwGDLEditor(curPath.Width, curPath.Height);
                 wnd.GDL = curPath.GDL;
-                // The text is copied back on every close, including Cancel, because DialogResult
-                // is not checked.
-                wnd.Closed += (s, ea) => curPath.GDL = wnd.GDL; 
+                // The text is copied back unless the dialog was cancelled; saving from the inner
+                // editor closes it with no DialogResult and keeps the text.
+                wnd.Closed += (s, ea) => { if (wnd.DialogResult != false) curPath.GDL = wnd.GDL; };
                 wnd.Show();
             }
        }

@@ -31,6 +31,7 @@ namespace GDLEditor.Tests
             Lines(path, new double[] { 10, 10, 20, 30, 23, 34, 100, 100, 100, 110, 90, 110, 80, 110, 10, 10 }, new double[] { 80, 110 });
             var slanted = (LineSegment)Figures(path)[0].Segments[1];
             Assert.Equal(53.13, System.Math.Atan2(slanted.Point.Y - 30, slanted.Point.X - 20) * 180 / System.Math.PI, 2);
+            Lines(Gdl("L -3 4 0"), new double[] { 0, 0, -3, 4 });
         }
 
         [Fact]
@@ -38,6 +39,7 @@ namespace GDLEditor.Tests
         {
             Path path = Gdl("MT 50 50 CNT M 10 10 L 5 0 MH 10 MV 10 L 5 0 MC L 0 5");
             Lines(path, new double[] { 60, 60, 65, 60 }, new double[] { 75, 70, 80, 70 }, new double[] { 50, 50, 50, 55 });
+            Lines(Gdl("M -3 4 0 L 1 0"), new double[] { -3, 4, -2, 4 });
         }
 
         [Fact]

@@ -116,12 +116,12 @@ namespace GDLEditor.Tests
         }
 
         [Fact]
-        public void EditOpensTheShapesGdlAndTakesItBackOnClose()
+        public void EditOpensTheShapesGdlAndTakesItBackUnlessCancelled()
         {
             Plugin.Click(Button(page, "New"));
             Select(0);
             Shapes[0].GDL = "L 5 0";
-            foreach (string close in new[] { "OK", "Cancel" })
+            foreach (string close in new[] { "OK", "Save", "Cancel" })
             {
                 Plugin.Click(Button(page, "Edit"));
                 var window = (CwGDLEditor)VisualTreeHelper.GetOpenPopups().Single().Child;
@@ -132,7 +132,7 @@ namespace GDLEditor.Tests
                 Plugin.Raise(() => text.Text = "L 0 " + close.Length);
                 Plugin.Click(Button(window, close));
                 Assert.Empty(VisualTreeHelper.GetOpenPopups());
-                Lines(Shapes[0].Path, new double[] { 0, 0, 0, close.Length });
+                Lines(Shapes[0].Path, new double[] { 0, 0, 0, close == "Cancel" ? "Save".Length : close.Length });
             }
         }
 

@@ -44,7 +44,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             public int GetHashCode(string obj)
             {
                 if (obj == null) return 0;
-                return obj.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(obj);
             }
         }
     }

@@ -71,7 +71,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
                 // Combines the offset's own direction with the given angle and draws its full
                 // length in that direction. Offsets (3, 4) at angle 0 give a line of length 5 at
                 // about 53.13 degrees.
-                angle += Math.Atan(offsetY / offsetX) * 180 / Math.PI;
+                angle += Math.Atan2(offsetY, offsetX) * 180 / Math.PI;
                 double length = Math.Sqrt(offsetX * offsetX + offsetY * offsetY);
                 HorizontalLine(length, angle);
             }
@@ -276,7 +276,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             }
             else
             {
-                angle += Math.Atan(offsetY / offsetX) * 180 / Math.PI;
+                angle += Math.Atan2(offsetY, offsetX) * 180 / Math.PI;
                 double length = Math.Sqrt(offsetX * offsetX + offsetY * offsetY);
                 MoveHorizontal(length, angle);
             }
