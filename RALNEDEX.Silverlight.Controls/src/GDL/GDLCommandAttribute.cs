@@ -21,11 +21,11 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             this.Commands.AddRange(commands);
         }
 
-        List<string> c;
+        List<string> commands;
         public List<string> Commands
         {
-            get { return c; }
-            private set{c=value;}
+            get { return commands; }
+            private set{commands=value;}
         }
 
         public bool MatchCommand(string cmd)

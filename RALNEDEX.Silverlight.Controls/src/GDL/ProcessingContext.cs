@@ -98,32 +98,32 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         public void HorizontalLine(double length, double angle)
         {
             // Degrees to radians. With length 10 and angle 90, the end point is (x, y + 10).
-            double radius = angle / 180 * Math.PI;
-            LineTo(_CurrentPoint.X + length * Math.Cos(radius), _CurrentPoint.Y + length * Math.Sin(radius));
+            double radians = angle / 180 * Math.PI;
+            LineTo(_CurrentPoint.X + length * Math.Cos(radians), _CurrentPoint.Y + length * Math.Sin(radians));
         }
 
         [GDLCommand("V", "LV")]
-        public void VerticalLint(double lenght)
+        public void VerticalLine(double length)
         {
-            VerticalLine(lenght, 0);
+            VerticalLine(length, 0);
         }
 
         [GDLCommand("V", "LV")]
         public void VerticalLine(double length, double angle)
         {
-            double radius = angle / 180 * Math.PI;
+            double radians = angle / 180 * Math.PI;
             // At angle 0, a vertical line runs along +Y. At angle 90 it runs along -X.
-            LineTo(_CurrentPoint.X - length * Math.Sin(radius), _CurrentPoint.Y + length * Math.Cos(radius));
+            LineTo(_CurrentPoint.X - length * Math.Sin(radians), _CurrentPoint.Y + length * Math.Cos(radians));
         }
 
         [GDLCommand("LC")]
-        public void LintToCenter()
+        public void LineToCenter()
         {
             // Draws a spoke to the rotation center, then starts a new figure back at the point it
             // started from.
-            Point po = _CurrentPoint;
+            Point start = _CurrentPoint;
             LineTo(_RotateCenter.X, _RotateCenter.Y);
-            MoveTo(po.X, po.Y);
+            MoveTo(start.X, start.Y);
         }
 
         [GDLCommand("A", "ARC")]
@@ -195,7 +195,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         }
 
         [GDLCommand("CB")]
-        public void CubicBezire(double offsetX, double offsetY, double controlOffsetX1, double controlOffsetY1, double controlOffsetX2, double controlOffsetY2)
+        public void CubicBezier(double offsetX, double offsetY, double controlOffsetX1, double controlOffsetY1, double controlOffsetX2, double controlOffsetY2)
         {
             Point dest = _CurrentTransform.Transform(new Point(offsetX, offsetY));
             Point control1 = _CurrentTransform.Transform(new Point(controlOffsetX1, controlOffsetY1));
@@ -210,7 +210,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         }
 
         [GDLCommand("CBT")]
-        public void CubicBezireTo(double x, double y, double controlX1, double controlY1, double controlX2, double controlY2)
+        public void CubicBezierTo(double x, double y, double controlX1, double controlY1, double controlX2, double controlY2)
         {
             Point dest = new Point(x, y);
             Point control1 = new Point(controlX1, controlY1);
@@ -225,7 +225,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         }
 
         [GDLCommand("QB")]
-        public void QuadraticBezire(double offsetX, double offsetY, double controlOffsetX, double controlOffsetY)
+        public void QuadraticBezier(double offsetX, double offsetY, double controlOffsetX, double controlOffsetY)
         {
             Point dest = _CurrentTransform.Transform(new Point(offsetX, offsetY));
             Point control = _CurrentTransform.Transform(new Point(controlOffsetX, controlOffsetY));
@@ -238,7 +238,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         }
 
         [GDLCommand("QBT")]
-        public void QuadraticBezireTo(double x, double y, double controlX, double controlY)
+        public void QuadraticBezierTo(double x, double y, double controlX, double controlY)
         {
             Point dest = new Point(x, y);
             Point control = new Point(controlX, controlY);
@@ -294,10 +294,10 @@ namespace RALNEDEX.Silverlight.Controls.GDL
             // Resets the translation to the absolute frame. The following Translate then adds the
             // offset to _CurrentPoint, which already holds absolute coordinates.
             Translate(-_Origin.X, -_Origin.Y);
-            double radius = angle / 180 * Math.PI;
+            double radians = angle / 180 * Math.PI;
             // With angle 0 and offsetX 10 from (5, 5), the new origin is (15, 5). With angle 90 it
             // is (5, 15).
-            Translate(_CurrentPoint.X + offsetX * Math.Cos(radius), _CurrentPoint.Y + offsetX * Math.Sin(radius));
+            Translate(_CurrentPoint.X + offsetX * Math.Cos(radians), _CurrentPoint.Y + offsetX * Math.Sin(radians));
 
             if (CurrentFigure.Segments.Count == 0)
                 _Path.Figures.Remove(CurrentFigure);
@@ -314,10 +314,10 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         public void MoveVertical(double offsetY, double angle)
         {
             Translate(-_Origin.X, -_Origin.Y);
-            double radius = angle / 180 * Math.PI;
+            double radians = angle / 180 * Math.PI;
             // A vertical move with angle 0 goes along +Y. A positive angle turns that direction
             // toward -X, matching VerticalLine.
-            Translate(_CurrentPoint.X - offsetY * Math.Sin(radius), _CurrentPoint.Y + offsetY * Math.Cos(radius));
+            Translate(_CurrentPoint.X - offsetY * Math.Sin(radians), _CurrentPoint.Y + offsetY * Math.Cos(radians));
             if (CurrentFigure.Segments.Count == 0)
                 _Path.Figures.Remove(CurrentFigure);
             NewFigure();
@@ -459,8 +459,7 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         /// </summary>
         private void Translate(double x, double y)
         {
-            Point p;
-            p = _CurrentTransform.Transform(new Point(x, y));
+            Point p = _CurrentTransform.Transform(new Point(x, y));
             AppendTransform(new TranslateTransform { X = p.X - _Origin.X, Y = p.Y - _Origin.Y });
         }
 
@@ -540,14 +539,14 @@ namespace RALNEDEX.Silverlight.Controls.GDL
         {
             string cleanupString = GDLGeometry.CleanupGDL(gdl);
             string[] words = Regex.Split(cleanupString, @"[ \r\n\t]+").Where(v => !string.IsNullOrWhiteSpace(v)).Select(v => v.Trim()).ToArray();
-            Queue<string> words2 = new Queue<string>(words);
+            Queue<string> wordQueue = new Queue<string>(words);
             List<CandidateMethod> candidateMethods = new List<CandidateMethod>();
             CandidateMethod method = null;
             int cnt = 0;
             string instruction = "";
-            while (words2.Count != 0)
+            while (wordQueue.Count != 0)
             {
-                instruction = words2.Dequeue();
+                instruction = wordQueue.Dequeue();
                 cnt++;
 
                 // Loops over a copy, because candidates are removed inside the loop. A candidate
