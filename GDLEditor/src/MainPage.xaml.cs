@@ -7,7 +7,7 @@ namespace GDLEditor
 {
     public partial class MainPage : UserControl
     {
-        #region Static fields
+        #region Brushes
         /// <summary>
         /// One brush each is shared across all paths for normal and selected stroke.
         /// </summary>
@@ -35,14 +35,14 @@ namespace GDLEditor
         private void btn_New_Click(object sender, RoutedEventArgs e)
         {
             // Create a default path object and add it to the list
-            GDLPath selected_Path = new GDLPath(300, 300);
+            GDLPath newPath = new GDLPath(300, 300);
             // Pre-increment makes the first shape "1".
-            selected_Path.Name = (++index).ToString();
-            selected_Path.Fill = new SolidColorBrush(Colors.LightGray);
-            lst_MyPaths.Add(selected_Path);
+            newPath.Name = (++index).ToString();
+            newPath.Fill = new SolidColorBrush(Colors.LightGray);
+            lst_MyPaths.Add(newPath);
 
             // Add the path object on the view
-            canvas_BG.Children.Add(selected_Path.Path);
+            canvas_BG.Children.Add(newPath.Path);
 
             // Refresh the list box
             lstBox_Paths.ItemsSource = null;

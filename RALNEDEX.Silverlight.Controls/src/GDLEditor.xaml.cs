@@ -44,12 +44,12 @@ namespace RALNEDEX.Silverlight.Controls
                 Stroke = new SolidColorBrush(Colors.Gray),
                 StrokeThickness = 0.5
             };
-            var paths = new PathGeometry();
+            var geometry = new PathGeometry();
             // Vertical lines run every 20 units from 0. The bound is exclusive, so width 600 gives
             // lines at 0 through 580 and none on the right edge.
             for (int i = 0; i < width; i += 20)
             {
-                var path = new PathFigure()
+                var figure = new PathFigure()
                 {
                     StartPoint = new Point(i, 0),
                     IsClosed = false,
@@ -62,12 +62,12 @@ namespace RALNEDEX.Silverlight.Controls
                         },
                     }
                 };
-                paths.Figures.Add(path);
+                geometry.Figures.Add(figure);
             }
             // Horizontal lines follow the same rule along the height.
             for (int i = 0; i < height; i += 20)
             {
-                var path = new PathFigure()
+                var figure = new PathFigure()
                 {
                     StartPoint = new Point(0, i),
                     IsClosed = false,
@@ -80,9 +80,9 @@ namespace RALNEDEX.Silverlight.Controls
                         },
                     }
                 };
-                paths.Figures.Add(path);
+                geometry.Figures.Add(figure);
             }
-            graph.Data = paths;
+            graph.Data = geometry;
             this.canvas_Grid.Children.Add(graph);
         }
 
